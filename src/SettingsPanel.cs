@@ -1,0 +1,88 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Toggles are saved only on Close, not when changed.
+/// </summary>
+public class SettingsPanel : MonoBehaviour
+{
+	public Button CloseButton;
+
+	public Toggle MusicToggle;
+	public Toggle SoundToggle;
+
+	public Button ResetGameButton;
+
+	/// <summary>
+	/// Set while the reset confirmation is open, so Cancel closes the popup rather than this panel.
+	/// </summary>
+	private bool isPopupActive;
+
+	private void Awake()
+	{
+		CloseButton.onClick.AddListener(CloseButtonClicked);
+		ResetGameButton.onClick.AddListener(ResetGameButtonClicked);
+	}
+
+	private void Update()
+	{
+		// Cancel closes and saves even when the panel is already hidden.
+		if (!isPopupActive)
+		{
+			if (Input.GetButtonDown("Cancel"))
+			{
+				Close();
+			}
+		}
+	}
+
+	public void Show()
+	{
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			transform.GetChild(i).gameObject.SetActive(true);
+		}
+	}
+
+	public void Close()
+	{
+		UserConfig userConfig = Config.UserData;
+		// Reads, changes and writes back the whole config, so other fields are kept.
+		userConfig.IsMusicOn = MusicToggle.isOn;
+		userConfig.IsSoundOn = SoundToggle.isOn;
+		Config.UserData = userConfig;
+
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			transform.GetChild(i).gameObject.SetActive(false);
+		}
+	}
+
+	private void CloseButtonClicked()
+	{
+		Close();
+	}
+
+	private void ResetGameButtonClicked()
+	{
+		string title = "Reset Game Progress";
+
+		PopupPanel.Show(title, "Are you sure you want to reset your game progress?", PopupPanel.PopupMode.OkCancel, ResetGameCallback);
+		isPopupActive = true;
+	}
+
+	private void ResetGameCallback(PopupPanel.PopupResult popupResult)
+	{
+		isPopupActive = false;
+
+		if (popupResult == PopupPanel.PopupResult.Cancel)
+		{
+			return;
+		}
+
+		UserGameSave gameSave = GameSave.UserData;
+		// Discards the loaded save and replaces it with defaults.
+		gameSave = UserGameSave.CreateDefault();
+		GameSave.UserData = gameSave;
+	}
+}
