@@ -33,6 +33,11 @@ public class ScoreChangeWidget : MonoBehaviour
 
         (this.transform as RectTransform).anchoredPosition = Vector2.Lerp(this.animationStartPosition, this.animationEndPosition, t);
         this.scoreText.color = Color.Lerp(this.animationStartColor, this.animationEndColor, t);
+
+        if (t >= 1f)
+        {
+            this.IsActive = false;
+        }
     }
 
     /// <summary>
