@@ -38,6 +38,10 @@ public class SettingsPanel : MonoBehaviour
 
 	public void Show()
 	{
+		UserConfig userConfig = Config.UserData;
+		MusicToggle.isOn = userConfig.IsMusicOn;
+		SoundToggle.isOn = userConfig.IsSoundOn;
+
 		for (int i = 0; i < transform.childCount; i++)
 		{
 			transform.GetChild(i).gameObject.SetActive(true);
