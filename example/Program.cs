@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Starts the game as the phone would: the splash scene first, then one command a line from
-/// standard input until quit or the end of input.
+/// Starts the game as the phone would: the splash scene, then the main menu, which takes one
+/// command a line from standard input until quit or the end of input.
 /// </summary>
 public static class Program
 {

@@ -11,12 +11,19 @@ public static class Scenes
 {
     public static readonly string[] ThemeIds = { "Standard", "Ice", "City", "Desert", "Lego" };
 
-    /// <summary>Registers the scenes and loads the first one, as the player does at launch.</summary>
+    /// <summary>
+    /// Registers the scenes and loads the first one, as the player does at launch, then runs the
+    /// frames until the splash has opened the game scene, which waits on the main menu.
+    /// </summary>
     public static void Start(string firstScene = "Splash")
     {
         Engine.RegisterScene("Splash", BuildSplash);
         Engine.RegisterScene("SampleScene", BuildSampleScene);
         Engine.LoadScene(firstScene);
+        for (int frame = 0; Game.Instance == null && frame < 600; frame++)
+        {
+            Engine.Frame();
+        }
     }
 
     public static void BuildSplash()

@@ -30,11 +30,14 @@ public class SettingsTests
 
         Assert.Contains("IsMusicOn = False", File.ReadAllText(TestSetup.ConfigPath));
         Assert.DoesNotContain("[CloseButton]", session.Type("show"));
+        // The next start reads it back, and the panel shows it.
         NewProcessConfig();
+        session = Session.Start();
         Assert.Equal((false, true), (Config.UserData.IsMusicOn, Config.UserData.IsSoundOn));
 
         session.Type("click SettingsButton", "toggle SoundToggle", "key Escape");
         Assert.Contains("IsSoundOn = False", File.ReadAllText(TestSetup.ConfigPath));
+        Assert.Contains("IsMusicOn = False", File.ReadAllText(TestSetup.ConfigPath));
         Assert.DoesNotContain("[CloseButton]", session.Type("show"));
     }
 

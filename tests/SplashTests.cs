@@ -16,13 +16,11 @@ public class SplashTests
         Environment.SetEnvironmentVariable("REMOTE_CONFIG_FILE", file);
         try
         {
-            Session session = Session.Start(splash: 0.9f);
-            Assert.Null(Game.Instance);
+            string menu = Session.Start().Type("show");
+
+            // The game scene opened after the splash's second, with the values already in place.
+            Assert.InRange(Time.time, 1f, 1.1f);
             Assert.Equal((1, false, 2, 30), (Parameters.MaxRetryCount, Parameters.SettingsButtonAvailable, Parameters.LevelToChangeTheme, Parameters.InterstitialCooldownInSeconds));
-
-            string menu = session.Type("wait 0.2", "show");
-
-            Assert.NotNull(Game.Instance);
             Assert.Contains("[StartGameButton]", menu);
             Assert.DoesNotContain("[SettingsButton]", menu);
         }

@@ -54,17 +54,15 @@ internal sealed class Session
     {
     }
 
-    /// <summary>A fresh run whose save holds the level given; by default it waits past the splash.</summary>
-    public static Session Start(int level = 1, float splash = 1.2f)
+    /// <summary>A fresh run whose save holds the level given, waiting on the main menu.</summary>
+    public static Session Start(int level = 1)
     {
         Engine.Reset();
         GameSave.DeleteGameSave();
         if (level > 1)
             GameSave.UserData = new UserGameSave { Version = UserGameSave.CurrentVersion, CurrentLevel = (ushort)level };
         Scenes.Start();
-        var session = new Session();
-        session.Type("wait " + splash);
-        return session;
+        return new Session();
     }
 
     public Game Game
