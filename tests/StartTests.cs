@@ -65,7 +65,7 @@ public class StartTests
         // The tower swap and the background fade take two seconds before level 2 begins.
         Assert.Equal("Ice", ThemeManager.Instance.CurrentTheme.ID);
         Assert.Equal(GameState.LevelEnd, session.Game.CurrentGameState);
-        Assert.Contains(Engine.Live, go => go.name == "Tower_8(Clone)");
+        Assert.True(session.Find<Tower>("Tower").IsThemeChangeActive());
         session.Type("wait 1.2");
         Assert.Equal(GameState.InGame, session.Game.CurrentGameState);
         Assert.Equal(2, session.Game.GameArea.LevelNo);
