@@ -108,10 +108,8 @@ namespace UnityEngine
 
             foreach (GameObject go in objects.ToArray())
             {
-                if (!go.activeInHierarchy)
-                    continue;
-                foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToArray())
-                    WakeBehaviour(behaviour);
+                if (go.activeInHierarchy)
+                    WakeComponents(go);
             }
         }
 
@@ -239,10 +237,15 @@ namespace UnityEngine
         {
             if (loading > 0 || !go.activeInHierarchy)
                 return;
-            foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToArray())
-                WakeBehaviour(behaviour);
+            WakeComponents(go);
             foreach (Transform child in Children(go))
                 Wake(child.gameObject);
+        }
+
+        private static void WakeComponents(GameObject go)
+        {
+            foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToArray())
+                WakeBehaviour(behaviour);
         }
 
         private static void Disable(GameObject go)
