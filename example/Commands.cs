@@ -134,8 +134,9 @@ public static class Commands
     }
 
     /// <summary>
-    /// Prints the theme, each visible text and interactable button, then the tower from the top
-    /// floor down: # a fixed part, @ the falling block, . an empty slot.
+    /// Prints the theme, each visible text, interactable button and toggle, the end indicator's
+    /// alpha while it is not fully transparent, then the tower from the top floor down: # a fixed
+    /// part, @ the falling block, . an empty slot.
     /// </summary>
     public static void Show(TextWriter output)
     {
@@ -148,7 +149,14 @@ public static class Commands
             Button button = go.GetComponent<Button>();
             if (button != null && button.interactable)
                 output.WriteLine("[" + go.name + "]");
+            Toggle toggle = go.GetComponent<Toggle>();
+            if (toggle != null && toggle.interactable)
+                output.WriteLine(go.name + ": " + (toggle.isOn ? "on" : "off"));
         }
+        EndIndicator indicator = UnityEngine.Object.FindObjectsOfType<EndIndicator>().FirstOrDefault();
+        float alpha = indicator != null ? indicator.GetComponent<MeshRenderer>().sharedMaterial.color.a : 0f;
+        if (alpha > 0f)
+            output.WriteLine("EndIndicator: " + alpha.ToString("0.00", CultureInfo.InvariantCulture));
 
         if (!Parameters.Initialized)
             return;

@@ -18,6 +18,8 @@ public class SettingsPanel : MonoBehaviour
 	/// </summary>
 	private bool isPopupActive;
 
+	private bool isShown;
+
 	private void Awake()
 	{
 		CloseButton.onClick.AddListener(CloseButtonClicked);
@@ -26,8 +28,8 @@ public class SettingsPanel : MonoBehaviour
 
 	private void Update()
 	{
-		// Cancel closes and saves even when the panel is already hidden.
-		if (!isPopupActive)
+		// Cancel closes and saves only while the panel is shown.
+		if (isShown && !isPopupActive)
 		{
 			if (Input.GetButtonDown("Cancel"))
 			{
@@ -41,6 +43,7 @@ public class SettingsPanel : MonoBehaviour
 		UserConfig userConfig = Config.UserData;
 		MusicToggle.isOn = userConfig.IsMusicOn;
 		SoundToggle.isOn = userConfig.IsSoundOn;
+		isShown = true;
 
 		for (int i = 0; i < transform.childCount; i++)
 		{
@@ -55,6 +58,7 @@ public class SettingsPanel : MonoBehaviour
 		userConfig.IsMusicOn = MusicToggle.isOn;
 		userConfig.IsSoundOn = SoundToggle.isOn;
 		Config.UserData = userConfig;
+		isShown = false;
 
 		for (int i = 0; i < transform.childCount; i++)
 		{

@@ -60,6 +60,10 @@ public class SettingsPanel_2 : MonoBehaviour
 
 	private void OpenSettings()
 	{
+		UserConfig userConfig = Config.UserData;
+		MusicToggle.isOn = userConfig.IsMusicOn;
+		SoundToggle.isOn = userConfig.IsSoundOn;
+
 		Background.gameObject.SetActive(true);
 		Panels.gameObject.SetActive(true);
 		SettingsPage.gameObject.SetActive(true);

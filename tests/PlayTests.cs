@@ -101,10 +101,15 @@ public class PlayTests
         session.StartLevel();
         EndIndicator indicator = session.Game.EndIndicator;
         float Alpha() => indicator.GetComponent<MeshRenderer>().sharedMaterial.color.a;
-        Assert.Equal(0f, Alpha());
 
-        session.Stack(() => session.Game.GameArea.CurrentHighestFloor >= Parameters.FloorToShowIndicator);
-        Assert.True(Alpha() < 0.1f);
+        // Hidden on every screen below FloorToShowIndicator; there it begins to fade in.
+        session.Stack(() =>
+        {
+            bool reached = session.Game.GameArea.CurrentHighestFloor >= Parameters.FloorToShowIndicator;
+            Assert.True(reached || !session.Type("show").Contains("EndIndicator:"));
+            return reached;
+        });
+        Assert.Contains("EndIndicator: 0.0", session.Type("wait 0.1", "show"));
         session.Play(() => Alpha() >= 0.5f, false);
 
         int highest = session.Game.GameArea.CurrentHighestFloor;
@@ -112,8 +117,7 @@ public class PlayTests
         Assert.Equal(Mathf.Lerp(indicator.MinPulseSpeed, indicator.MaxPulseSpeed, danger), PulseSpeed(session, indicator), 1);
         Assert.InRange(Alpha(), 0.5f, 0.75f);
 
-        session.Type("key F", "wait 1", "click StartGameButton");
-        Assert.Equal(0f, Alpha());
+        Assert.DoesNotContain("EndIndicator:", session.Type("key F", "wait 1", "click StartGameButton", "show"));
     }
 
     [Fact]

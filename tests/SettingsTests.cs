@@ -34,6 +34,9 @@ public class SettingsTests
         NewProcessConfig();
         session = Session.Start();
         Assert.Equal((false, true), (Config.UserData.IsMusicOn, Config.UserData.IsSoundOn));
+        // The back key on the main menu leaves the hidden panel's toggles unsaved.
+        session.Type("key Escape");
+        Assert.Contains("IsMusicOn = False", File.ReadAllText(TestSetup.ConfigPath));
 
         session.Type("click SettingsButton", "toggle SoundToggle", "key Escape");
         Assert.Contains("IsSoundOn = False", File.ReadAllText(TestSetup.ConfigPath));
@@ -69,6 +72,8 @@ public class SettingsTests
     [Fact]
     public void InlineSettingsOpenSaveAtOnceConfirmResetAndBackOut()
     {
+        File.Delete(TestSetup.ConfigPath);
+        NewProcessConfig();
         Session session = Session.Start(3);
         Transform icon = session.Find<Transform>("SettingsIcon");
         Assert.Equal(-1f, icon.localScale.x);
@@ -78,8 +83,6 @@ public class SettingsTests
         Assert.Equal(1f, icon.localScale.x);
         session.Type("toggle Settings2MusicToggle");
         Assert.Contains("IsMusicOn = False", File.ReadAllText(TestSetup.ConfigPath));
-        session.Type("toggle Settings2MusicToggle");
-        Assert.Contains("IsMusicOn = True", File.ReadAllText(TestSetup.ConfigPath));
 
         string page = session.Type("click Settings2ResetGameButton", "click Settings2SettingsButton", "show");
         Assert.Contains("[PopupYesButton]", page);
@@ -90,8 +93,13 @@ public class SettingsTests
         session.Type("key Escape");
         Assert.DoesNotContain("[Settings2ResetGameButton]", session.Type("show"));
         Assert.Equal(-1f, icon.localScale.x);
+        Assert.Contains("IsMusicOn = False", File.ReadAllText(TestSetup.ConfigPath));
 
-        session.Type("click Settings2SettingsButton", "click Settings2ResetGameButton", "click PopupNoButton");
+        // A new start's panel shows the saved toggles.
+        NewProcessConfig();
+        session = Session.Start(3);
+        Assert.Contains("Settings2MusicToggle: off", session.Type("click Settings2SettingsButton", "show"));
+        session.Type("click Settings2ResetGameButton", "click PopupNoButton");
         Assert.Equal(3, GameSave.UserData.CurrentLevel);
         string reset = session.Type("click Settings2ResetGameButton", "click PopupYesButton", "show");
         Assert.Equal(1, GameSave.UserData.CurrentLevel);
