@@ -331,6 +331,8 @@ public class AdManager : MonoBehaviour {
 
     private void OnRewardedVideoFailedToPlayEvent(string adUnitId, string error) {
         rewardedOpened = false;
+        _rewardedAvailable = false;
+        RequestRewarded();
     }
 
     private void OnRewardedVideoReceivedRewardEvent(string adUnitId, string label, float amount) {

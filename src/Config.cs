@@ -45,10 +45,7 @@ public static class Config
 
    // Config data is saved in this file with plain text format.
    private static readonly char[] charSeparators = new char[] { '=' };
-   /// <summary>
-   /// No separator is added, so the file name is glued straight onto the folder path string.
-   /// </summary>
-   private static readonly string ConfigFileName = Application.persistentDataPath + "UserConfig.ini";
+   private static readonly string ConfigFileName = Path.Combine(Application.persistentDataPath, "UserConfig.ini");
 
    // Whether the user data has already been loaded or created.
    private static bool IsInitialized = false;

@@ -39,7 +39,7 @@ public class EndIndicator : MonoBehaviour
         // Get the material for the object
         MeshRenderer renderer = GetComponent<MeshRenderer>();
         // Own material copy so alpha changes affect only this indicator.
-        objectMaterial = new Material(renderer.material);
+        objectMaterial = new Material(renderer.sharedMaterial);
 
         // Store the original alpha value
         originalAlpha = objectMaterial.color.a;
@@ -98,14 +98,14 @@ public class EndIndicator : MonoBehaviour
             if (!_reseted)
             {
 
-                // Starts at -π/2 so the sine sits at its low point when pulsing begins, following
-                // on smoothly from the fade-in's final alpha.
-                float slopeStart = Time.time - _pulseStartTime - Mathf.PI / 2f;
-
                 float pulseSpeed = Mathf.Lerp(MinPulseSpeed, MaxPulseSpeed, _dangerFactor);
 
+                // Starts at -π/2 so the sine sits at its low point when pulsing begins, following
+                // on smoothly from the fade-in's final alpha.
+                float slopeStart = (Time.time - _pulseStartTime) * pulseSpeed - Mathf.PI / 2f;
+
                 // Alpha rises from originalAlpha up to originalAlpha + PulseAmount.
-                SetAlpha(originalAlpha + PulseAmount * (Mathf.Sin(slopeStart * pulseSpeed) + 1f) / 2f);
+                SetAlpha(originalAlpha + PulseAmount * (Mathf.Sin(slopeStart) + 1f) / 2f);
             }
         }
     }

@@ -24,6 +24,9 @@ public class FirebaseInitializer : MonoBehaviour
    // Check if the scene is loaded to prevent multiple loads.
    bool _sceneLoaded;
 
+   // The dependency check's own work; the scene waits until it has run and stored the fetch task.
+   Task _dependencyCheck;
+
    // Store Firebase instance for re-usability.
    FirebaseApp _app;
 
@@ -33,7 +36,7 @@ public class FirebaseInitializer : MonoBehaviour
       _timer = 0f;
 
       // Check that all of the necessary dependencies for firebase are present on the system.
-      FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task => 
+      _dependencyCheck = FirebaseApp.CheckAndFixDependenciesAsync().ContinueWith(task => 
       {
          // ContinueWith runs off the main thread, so this block only stores the fetch task and
          // Update picks it up on the main thread.
@@ -107,9 +110,11 @@ public class FirebaseInitializer : MonoBehaviour
       {
          _timer += Time.deltaTime;
 
-         // A null task means either the fetch has been handled or Firebase was never available;
-         // either way the scene loads once at least one second has passed.
+         // Once the dependency check has run, a null task means either the fetch has been handled
+         // or Firebase was never available; either way the scene loads once at least one second
+         // has passed.
          if (_timer >= 1
+            && _dependencyCheck.IsCompleted
             && _task == null)
          {
             // Set before LoadScene so later Update calls in this frame cannot load the scene

@@ -212,6 +212,7 @@ public class Game : MonoBehaviour, IGameAreaListener
         _preLevelBlockSpawnIndex = _gameArea == null ? 0 : _gameArea.BlockSpawnIndex;
 
         _gameArea = null;
+        StopCoroutine("DestroyFloors");
         _floorDestructionData = null;
         _floorDestructionBegin = false;
         _rotationCount = 0;

@@ -215,11 +215,11 @@ public class GameArea
     }
 
     /// <summary>
-    /// Assumes every row of the block lies below MaxFloorCount, otherwise indexing _floors throws.
+    /// Rows of a block hanging above the top floor are left out, as there is no floor to hold them.
     /// </summary>
     void AddBlock(Block block)
     {
-        for (int floorIndex = 0; floorIndex < block.Height; floorIndex++)
+        for (int floorIndex = 0; floorIndex < block.Height && block.CurrentFloor + floorIndex < _floors.Length; floorIndex++)
         {
             Floor floor = _floors[block.CurrentFloor + floorIndex];
 
@@ -336,15 +336,15 @@ public class GameArea
                 DoFloorDestruction(floorDestructionData, true);
 
                 int highestFloor = GetHighestFloorWithBlock();
-                if (highestFloor > Parameters.FloorToEndGame)
+                if (highestFloor > Parameters.FloorToEndGame && CurrentProgress < MaxProgress)
                 {
                     SetGameOver(false);
                 }
             }
         }
 
-        // Runs after a loss on this same tick too, so reaching the progress goal calls
-        // SetGameOver(true) after SetGameOver(false).
+        // A lock that reaches the progress goal wins, even when it raised the stack past
+        // FloorToEndGame.
         if (CurrentProgress >= MaxProgress)
         {
             SetGameOver(true);

@@ -82,7 +82,7 @@ public class GameCamera : MonoBehaviour, IThemeListener
             GradientPlanes[i].sharedMaterial.color = Color.Lerp(preGradientColor, gradientColor, through);
         }
 
-        // The end colors become the start colors of the next fade only when this fade completes.
+        // The end colors become the start colors of the next fade.
         if (through == 1f)
         {
             isThemeChangeActive = false;
@@ -156,6 +156,9 @@ public class GameCamera : MonoBehaviour, IThemeListener
 
     public void ApplyThemeChange(ThemeSet themeSet, bool onlyBackground)
     {
+        // A change during a fade starts from the colors shown now.
+        preCameraColor = camera.backgroundColor;
+        preGradientColor = GradientPlanes[0].sharedMaterial.color;
         isThemeChangeActive = true;
         themeChangeStartTime = Time.time;
 

@@ -36,10 +36,7 @@ public static class GameSave
    }
 
    // Game data is saved in a binary file within a specific folder.
-   private static readonly string GameSaveFolder = Application.persistentDataPath + "UserSaves";
-   /// <summary>
-   /// The folder is joined directly onto persistentDataPath with no separator.
-   /// </summary>
+   private static readonly string GameSaveFolder = Path.Combine(Application.persistentDataPath, "UserSaves");
    private static readonly string GameSaveFileName = "UserGameSave.dat";
    private static readonly string GameSaveFullPath = GameSaveFolder + Path.DirectorySeparatorChar + GameSaveFileName;
 
@@ -101,13 +98,20 @@ public static class GameSave
       var userGameSave = UserGameSave.CreateDefault();
       using (var binaryReader = new BinaryReader(File.OpenRead($"{GameSaveFullPath}")))
       {
-         // Read the save header data at first. (for version info)
-         userGameSave.Version = binaryReader.ReadUInt16();
-         // Any other version keeps the defaults for level and score but carries the version read
-         // from the file.
-         if (userGameSave.Version == UserGameSave.CurrentVersion)
+         try
          {
-            ReadVersion100(binaryReader, ref userGameSave);
+            // Read the save header data at first. (for version info)
+            userGameSave.Version = binaryReader.ReadUInt16();
+            // Any other version keeps the defaults for level and score but carries the version read
+            // from the file.
+            if (userGameSave.Version == UserGameSave.CurrentVersion)
+            {
+               ReadVersion100(binaryReader, ref userGameSave);
+            }
+         }
+         catch (EndOfStreamException)
+         {
+            // A save cut short, e.g. by an interrupted write, keeps the defaults for what it lacks.
          }
       }
 
@@ -117,7 +121,8 @@ public static class GameSave
    // Read a save data with version 100, current version.
    private static void ReadVersion100(BinaryReader reader, ref UserGameSave userGameSave)
    {
-      // A file shorter than 8 bytes makes these reads throw EndOfStreamException.
+      // A file shorter than 8 bytes makes these reads throw EndOfStreamException; the caller
+      // keeps the defaults then.
       userGameSave.CurrentLevel = reader.ReadUInt16();
       userGameSave.BestScore = reader.ReadUInt32();
    }

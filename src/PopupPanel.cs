@@ -139,14 +139,14 @@ public class PopupPanel : MonoBehaviour
 			return;
 		}
 
+		// Hidden before the callback, so a callback may open a new popup.
+		inputBlocker.gameObject.SetActive(false);
+		backgroundPanel.gameObject.SetActive(false);
+
 		// Invoke the callback if still needed
 		if (popupResultCallback != null)
 		{
 			popupResultCallback(result);
 		}
-
-		// Hidden after the callback, so a callback that opens a new popup has it closed at once.
-		inputBlocker.gameObject.SetActive(false);
-		backgroundPanel.gameObject.SetActive(false);
 	}
 }

@@ -261,7 +261,7 @@ public class ThemeManager : MonoBehaviour
 
 		if (cycleCount > 0)
 		{
-			normalizedLevel += currentLevel - 1 - (currentLevel - 1) / ThemeChangeLevelCount % enabledThemeCount - cycleCount * enabledThemeCount * ThemeChangeLevelCount;
+			normalizedLevel += currentLevel - 1 - (currentLevel - 1) / ThemeChangeLevelCount % enabledThemeCount * ThemeChangeLevelCount - cycleCount * enabledThemeCount * ThemeChangeLevelCount;
 		}
 
 		// Example: normalizedLevel 7, change every 2 levels, 3 colours: (7/2)%3 = 0.

@@ -36,6 +36,11 @@ public class UIManager : MonoBehaviour
 		OnUserGameSaveChanged(GameSave.UserData);
 	}
 
+	private void OnDestroy()
+	{
+		GameSave.OnUserGameSaveChanged -= OnUserGameSaveChanged;
+	}
+
 	/// <summary>
 	/// Done in Start so Game.CurrentGameState is set by the time controllers initialise.
 	/// </summary>

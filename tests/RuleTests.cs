@@ -112,8 +112,10 @@ public class GameAreaTests
         GameArea area = NewArea(10);
         for (int i = 0; i < 5; i++)
             Drop(area, 0, 1, 3);
-        Drop(area, 0, 1, 1);
+        // Only the lower row finds a floor; the upper one hangs above the tower.
+        Drop(area, 0, 1, 2);
         Assert.False(area.IsOver);
+        Assert.False(area.IsEmpty(Parameters.MaxFloorCount - 1, 0));
 
         Drop(area, 0, 1, 1);
 
@@ -136,6 +138,20 @@ public class GameAreaTests
         Drop(area, 0, 1, 1);
 
         Assert.True(area.IsOver);
+        Assert.Equal(new[] { true }, listener.GameOvers);
+
+        // The lock that reaches the goal wins, though it raises the stack past FloorToEndGame.
+        listener.GameOvers.Clear();
+        area = NewArea(1);
+        for (int index = 0; index < 3; index++)
+            foreach (int height in new[] { 3, 3, 3, 2 })
+                Drop(area, index, 1, height);
+        Drop(area, 3, 1, 3);
+        Drop(area, 3, 1, 3);
+        Assert.Equal((39, Parameters.FloorToEndGame), (area.CurrentProgress, area.CurrentHighestFloor));
+
+        Drop(area, 0, 1, 1);
+
         Assert.Equal(new[] { true }, listener.GameOvers);
     }
 

@@ -63,10 +63,17 @@ public class SettingsTests
         Assert.Contains("LevelText: Level 1", menu);
         Assert.Contains("HighscoreText: Best : 0", menu);
 
-        // A save of another version keeps the defaults.
+        // A result callback may open the next popup.
+        PopupPanel.Show("First", "", PopupPanel.PopupMode.Ok, result => PopupPanel.Show("Second", "", PopupPanel.PopupMode.Ok, null));
+        Assert.Contains("titleText: Second", session.Type("click button0", "show"));
+
+        // A save of another version keeps the defaults, and so does what a cut-short save lacks.
         GameSave.DeleteGameSave();
         File.WriteAllBytes(TestSetup.SavePath, new byte[] { 99, 0, 7, 0, 200, 0, 0, 0 });
         Assert.Equal((99, 1, 0u), (GameSave.UserData.Version, GameSave.UserData.CurrentLevel, GameSave.UserData.BestScore));
+        GameSave.DeleteGameSave();
+        File.WriteAllBytes(TestSetup.SavePath, new byte[] { 100, 0, 7, 0, 200 });
+        Assert.Equal((100, 7, 0u), (GameSave.UserData.Version, GameSave.UserData.CurrentLevel, GameSave.UserData.BestScore));
     }
 
     [Fact]

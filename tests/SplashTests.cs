@@ -185,6 +185,14 @@ public class SplashTests
 
             Assert.Equal((0, 1), (paidWhenShown, paid));
             Assert.False(ads.canShowInterstitialAd());
+
+            // A loaded video that fails to play is dropped and a new one requested.
+            int requested = 0;
+            Action<string> load = unit => requested++;
+            MoPubManager.OnRewardedVideoLoadedEvent += load;
+            MoPubManager.OnRewardedVideoFailedToPlayEvent("YOUR_REWARDED_VIDEO_AD_UNIT_ID", "broken");
+            MoPubManager.OnRewardedVideoLoadedEvent -= load;
+            Assert.Equal(1, requested);
         }
         finally
         {

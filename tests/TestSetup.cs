@@ -12,15 +12,15 @@ internal static class TestSetup
 {
     public static readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
-    // The save and config paths as GameSave and Config build them.
+    // The save and config files, inside the data folder.
     public static string SavePath
     {
-        get { return Application.persistentDataPath + "UserSaves" + Path.DirectorySeparatorChar + "UserGameSave.dat"; }
+        get { return Path.Combine(Application.persistentDataPath, "UserSaves", "UserGameSave.dat"); }
     }
 
     public static string ConfigPath
     {
-        get { return Application.persistentDataPath + "UserConfig.ini"; }
+        get { return Path.Combine(Application.persistentDataPath, "UserConfig.ini"); }
     }
 
     [ModuleInitializer]

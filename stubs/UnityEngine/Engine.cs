@@ -340,6 +340,11 @@ namespace UnityEngine
             return coroutine;
         }
 
+        internal static void StopCoroutines(MonoBehaviour owner, string methodName)
+        {
+            coroutines.RemoveAll(c => c.Owner == owner && c.MethodName == methodName);
+        }
+
         private static void Step(Coroutine coroutine)
         {
             bool more;

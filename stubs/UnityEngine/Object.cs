@@ -334,7 +334,15 @@ namespace UnityEngine
         public Coroutine StartCoroutine(string methodName)
         {
             var method = Engine.FindMessage(GetType(), methodName);
-            return StartCoroutine((IEnumerator)method.Invoke(this, null));
+            Coroutine coroutine = StartCoroutine((IEnumerator)method.Invoke(this, null));
+            coroutine.MethodName = methodName;
+            return coroutine;
+        }
+
+        /// <summary>Stops this behaviour's coroutines started by that method name.</summary>
+        public void StopCoroutine(string methodName)
+        {
+            Engine.StopCoroutines(this, methodName);
         }
 
         public void Invoke(string methodName, float time)
@@ -361,6 +369,7 @@ namespace UnityEngine
 
         internal MonoBehaviour Owner { get; }
         internal IEnumerator Routine { get; }
+        internal string MethodName;
         internal int ResumeFrame;
         internal float ResumeTime;
     }
