@@ -359,7 +359,7 @@ public class Game : MonoBehaviour, IGameAreaListener
                 {
                     // 0 at FloorToShowIndicator and 1 one floor below FloorToEndGame, e.g. show 8,
                     // end 13: floor 10 gives 2/4 = 0.5.
-                    float dangerFactor = (float)(_gameArea.CurrentHighestFloor - Parameters.FloorToShowIndicator) / (float)(Parameters.FloorToEndGame - 1 - Parameters.FloorToShowIndicator);
+                    float dangerFactor = (float)(_gameArea.CurrentHighestFloor - Parameters.FloorToShowIndicator) / (Parameters.FloorToEndGame - 1 - Parameters.FloorToShowIndicator);
                     dangerFactor = Mathf.Clamp01(dangerFactor);
 
                     EndIndicator.SetDangerFactor(dangerFactor);
@@ -595,7 +595,7 @@ public class Game : MonoBehaviour, IGameAreaListener
             if (userData.CurrentLevel < nextLevel)
                 userData.CurrentLevel = nextLevel;
 
-            if ((long)userData.BestScore < CurrentScore)
+            if (userData.BestScore < CurrentScore)
                 userData.BestScore = (uint)CurrentScore;
 
             GameSave.UserData = userData;

@@ -81,7 +81,7 @@ public static class GameSave
       }
 
       // Write in binary format.
-      using (var binaryWriter = new BinaryWriter(File.Create($"{GameSaveFullPath}")))
+      using (var binaryWriter = new BinaryWriter(File.Create(GameSaveFullPath)))
       {
          // The header always takes the current version, whatever is in userGameSave.Version.
          binaryWriter.Write(UserGameSave.CurrentVersion);
@@ -96,7 +96,7 @@ public static class GameSave
    private static UserGameSave LoadUserGameSaveFile()
    {
       var userGameSave = UserGameSave.CreateDefault();
-      using (var binaryReader = new BinaryReader(File.OpenRead($"{GameSaveFullPath}")))
+      using (var binaryReader = new BinaryReader(File.OpenRead(GameSaveFullPath)))
       {
          try
          {

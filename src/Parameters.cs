@@ -146,7 +146,7 @@ public static class Parameters
     /// </summary>
     public static float FloorToPosition(int floor)
     {
-        return (float) floor;
+        return floor;
     }
 
     public static void Initialize(ParameterData parameterData)
