@@ -89,9 +89,7 @@ public class Block
     {
         BlockPrefab blockPrefab = BlockPrefab.GetRandomBlockPrefab(gameLevel);
 
-        Block block = new Block(index, blockPrefab);
-
-        return block;
+        return new Block(index, blockPrefab);
     }
 
     internal void DecreaseFloor()

@@ -54,8 +54,7 @@ public class Floor
 
     public bool IsEmptyAt(int index)
     {
-        BlockPart blockPart = _blockParts[index];
-        return blockPart == null;
+        return _blockParts[index] == null;
     }
 
     public void SetBlockPartAt(int index, BlockPart blockPart)

@@ -674,12 +674,10 @@ public class Game : MonoBehaviour, IGameAreaListener
     /// </summary>
     private void DestroyFloor(int floorLevel)
     {
-        for (int targetFloor = floorLevel; targetFloor < Parameters.MaxFloorCount; targetFloor++)
+        for (int targetFloorLevel = floorLevel; targetFloorLevel < Parameters.MaxFloorCount; targetFloorLevel++)
         {
-            int targetFloorLevel = targetFloor;
-            int sourceFloorLevel = targetFloor + 1;
+            int sourceFloorLevel = targetFloorLevel + 1;
 
-            List<BlockPartObject> targetParts = _blockPartsPerFloor[floorLevel];
             List<BlockPartObject> sourceParts = sourceFloorLevel < Parameters.MaxFloorCount ? _blockPartsPerFloor[sourceFloorLevel] : null;
 
             if (sourceParts == null)

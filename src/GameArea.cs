@@ -301,8 +301,6 @@ public class GameArea
         }
         else
         {
-            int currentFloor = _currentBlock.CurrentFloor;
-
             int availableFloorNo = GetAvailableFloorNo(_currentBlock.Index, _currentBlock.Width);
 
             // -1 means some column under the block has its top floor filled, so nothing can land
@@ -317,8 +315,6 @@ public class GameArea
             }
             else
             {
-                Floor floor = _floors[currentFloor];
-
                 AddBlock(_currentBlock);
 
                 int score = _currentBlock.FilledBlockCount;
@@ -370,7 +366,6 @@ public class GameArea
         FloorDestructionData floorDestructionData = new FloorDestructionData();
         for (int i = 0; i < _floors.Length && i < count; i++)
         {
-            Floor floor = _floors[i];
             floorDestructionData.AddDestroyedFloor(i);
         }
 
@@ -431,10 +426,9 @@ public class GameArea
     /// </summary>
     private void DestroyFloor(int floorLevel)
     {
-        for (int i = floorLevel; i < _floors.Length; i++)
+        for (int floorIndex = floorLevel; floorIndex < _floors.Length; floorIndex++)
         {
-            int floorIndex = i;
-            int nextFloorIndex = i + 1;
+            int nextFloorIndex = floorIndex + 1;
 
             Floor floor = _floors[floorIndex];
             Floor nextFloor = nextFloorIndex < _floors.Length ? _floors[nextFloorIndex] : null;

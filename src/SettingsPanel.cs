@@ -73,9 +73,7 @@ public class SettingsPanel : MonoBehaviour
 
 	private void ResetGameButtonClicked()
 	{
-		string title = "Reset Game Progress";
-
-		PopupPanel.Show(title, "Are you sure you want to reset your game progress?", PopupPanel.PopupMode.OkCancel, ResetGameCallback);
+		PopupPanel.Show("Reset Game Progress", "Are you sure you want to reset your game progress?", PopupPanel.PopupMode.OkCancel, ResetGameCallback);
 		isPopupActive = true;
 	}
 
@@ -88,9 +86,7 @@ public class SettingsPanel : MonoBehaviour
 			return;
 		}
 
-		UserGameSave gameSave = GameSave.UserData;
-		// Discards the loaded save and replaces it with defaults.
-		gameSave = UserGameSave.CreateDefault();
-		GameSave.UserData = gameSave;
+		// Replaces the save with defaults.
+		GameSave.UserData = UserGameSave.CreateDefault();
 	}
 }

@@ -138,10 +138,8 @@ public class SettingsPanel_2 : MonoBehaviour
 
 	private void PopupYesButtonClicked()
 	{
-		// Replaces the save with defaults; the loaded value is discarded.
-		UserGameSave gameSave = GameSave.UserData;
-		gameSave = UserGameSave.CreateDefault();
-		GameSave.UserData = gameSave;
+		// Replaces the save with defaults.
+		GameSave.UserData = UserGameSave.CreateDefault();
 
 		ClosePopup();
 	}
