@@ -53,22 +53,22 @@ public static class Config
    // Load existing or create new, depending on whether the config file exists.
    private static UserConfig LoadOrCreateUserConfigData()
    {
-      UserConfig temp;
+      UserConfig userConfig;
       if (File.Exists(ConfigFileName) == false)
       {
          // Config file not exists. Create and save default config.
-         temp = UserConfig.CreateDefault();
+         userConfig = UserConfig.CreateDefault();
          // Writing the defaults right away means the next run takes the load path instead of
          // creating them again.
-         SaveUserConfigFile(temp);
+         SaveUserConfigFile(userConfig);
       }
       else
       {
          // Config file is exists. Load it.
-         temp = LoadUserConfigFile();
+         userConfig = LoadUserConfigFile();
       }
 
-      return temp;
+      return userConfig;
    }
 
    // Writes user data into file.

@@ -181,9 +181,9 @@ public class Game : MonoBehaviour, IGameAreaListener
 
         if (_blockObjects != null)
         {
-            for (int floor = 0; floor < _blockObjects.Count; floor++)
+            for (int i = 0; i < _blockObjects.Count; i++)
             {
-                GameObject obj = _blockObjects[floor];
+                GameObject obj = _blockObjects[i];
 
                 Destroy(obj);
             }
@@ -463,8 +463,8 @@ public class Game : MonoBehaviour, IGameAreaListener
 
         // Measured from the anchor, which moves on every rotation step, not from where the finger
         // first went down.
-        float _touchDiff = Mathf.Abs(_touchDownHorizontalPosition - currentTouchPos);
-        if (_touchPreviousDown && !_touchDown && !_currentTouchPassedTreshold && _touchDiff < 0.1f)
+        float touchDiff = Mathf.Abs(_touchDownHorizontalPosition - currentTouchPos);
+        if (_touchPreviousDown && !_touchDown && !_currentTouchPassedTreshold && touchDiff < 0.1f)
         {
             if (!_doubleTouchFirstAttemptSuccesfull && _touchDownTimer < Parameters.DoubleTouchTime)
             {
@@ -504,7 +504,7 @@ public class Game : MonoBehaviour, IGameAreaListener
                 treshold = 0.1f * Mathf.Abs(_totalRotationHappenedOnCurrentTouch);
             }
 
-            if (_touchDiff >= treshold)
+            if (touchDiff >= treshold)
             {
                 Debug.Log("Treshold passed " + treshold + " rotation count: " + _rotationCount);
                 _currentTouchPassedTreshold = true;

@@ -113,7 +113,7 @@ public class GameCamera : MonoBehaviour, IThemeListener
 
         while (shakeDuration > 0.01f)
         {
-            Vector3 rotationAmount = originalPosition + Random.insideUnitSphere * shakeAmount;
+            Vector3 shakePosition = originalPosition + Random.insideUnitSphere * shakeAmount;
 
             // Amplitude shrinks linearly with remaining time: halfway through a 0.4 s shake it is
             // half the start amount.
@@ -123,9 +123,9 @@ public class GameCamera : MonoBehaviour, IThemeListener
             shakeDuration -= Time.deltaTime;
 
             if (SmoothShake)
-                transform.localPosition = Vector3.Lerp(transform.localPosition, rotationAmount, Time.deltaTime * SmoothAmount);
+                transform.localPosition = Vector3.Lerp(transform.localPosition, shakePosition, Time.deltaTime * SmoothAmount);
             else
-                transform.localPosition = rotationAmount;
+                transform.localPosition = shakePosition;
 
             yield return null;
         }

@@ -55,20 +55,20 @@ public static class GameSave
    // Load existing or create new, depending on whether the game save file exists.
    private static UserGameSave LoadOrCreateUserGameSaveData()
    {
-      UserGameSave temp;
+      UserGameSave userGameSave;
       if (File.Exists(GameSaveFullPath) == false)
       {
          // Config file not exists. Create and save default config.
-         temp = UserGameSave.CreateDefault();
-         SaveUserGameSaveFile(temp);
+         userGameSave = UserGameSave.CreateDefault();
+         SaveUserGameSaveFile(userGameSave);
       }
       else
       {
          // Config file is exists. Load it.
-         temp = LoadUserGameSaveFile();
+         userGameSave = LoadUserGameSaveFile();
       }
 
-      return temp;
+      return userGameSave;
    }
 
    // Writes user data into file.

@@ -55,18 +55,18 @@ public class PrefabManager : MonoBehaviour, IThemeListener
 
     public static BlockObject CreateBlock(Game game, Block block)
     {
-        GameObject blockPartObject = Instantiate(Instance.Block);
-        BlockObject blockObject = blockPartObject.GetComponent<BlockObject>();
+        GameObject blockGameObject = Instantiate(Instance.Block);
+        BlockObject blockObject = blockGameObject.GetComponent<BlockObject>();
         blockObject.Initialize(game, block);
         return blockObject;
     }
 
     public static GameObject CreateBlockPart(Game game, BlockPart blockPart, int index, int floor)
     {
-        GameObject blockPartObject = Instantiate(Instance.BlockPart, game.transform);
-        BlockPartObject blockObject = blockPartObject.GetComponent<BlockPartObject>();
-        blockObject.Initialize(game, blockPart, index, floor);
-        return blockPartObject;
+        GameObject blockPartGameObject = Instantiate(Instance.BlockPart, game.transform);
+        BlockPartObject blockPartObject = blockPartGameObject.GetComponent<BlockPartObject>();
+        blockPartObject.Initialize(game, blockPart, index, floor);
+        return blockPartGameObject;
     }
 
     public static BlockProjection CreateBlockProjection(Game game, BlockPartObject blockPartObject)
