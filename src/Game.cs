@@ -290,9 +290,8 @@ public class Game : MonoBehaviour, IGameAreaListener
             OnProgressChanged(_gameArea.CurrentProgress, _gameArea.MaxProgress);
         }
 
-        // Places the warning band above the losing floor; the 2.5 and 0.55 offsets are scene
-        // units.
-        EndIndicator.SetHeight(Parameters.FloorToEndGame + 2.5f + 0.55f);
+        // Places the warning band 0.55 scene units above the losing floor.
+        EndIndicator.SetHeight(Parameters.FloorToEndGame + BlockPartObject.YOffset + 0.55f);
 
         ChangeGameState(GameState.InGame);
     }

@@ -82,8 +82,8 @@ public class PrefabManager : MonoBehaviour, IThemeListener
     public static GameObject CreateFloorDestroyParticle(Game game, int floor)
     {
         GameObject floorDestroyParticle = Instantiate(Instance.FloorDestroyParticle, game.transform);
-        // The particle sits 2.5 units above the floor's position, given one unit per floor.
-        floorDestroyParticle.transform.localPosition = new Vector3(0f, floor + 2.5f, 0f);
+        // The particle sits at the floor's height, as a block part on that floor does.
+        floorDestroyParticle.transform.localPosition = new Vector3(0f, floor + BlockPartObject.YOffset, 0f);
         return floorDestroyParticle;
     }
 }
