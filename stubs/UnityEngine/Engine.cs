@@ -251,17 +251,20 @@ namespace UnityEngine
         private static void Disable(GameObject go)
         {
             foreach (MonoBehaviour behaviour in go.components.OfType<MonoBehaviour>().ToArray())
-            {
-                if (behaviour.enabledState)
-                {
-                    behaviour.enabledState = false;
-                    Send(behaviour, "OnDisable");
-                }
-            }
+                DisableBehaviour(behaviour);
             foreach (Transform child in Children(go))
             {
                 if (child.gameObject.activeSelf)
                     Disable(child.gameObject);
+            }
+        }
+
+        private static void DisableBehaviour(MonoBehaviour behaviour)
+        {
+            if (behaviour.enabledState)
+            {
+                behaviour.enabledState = false;
+                Send(behaviour, "OnDisable");
             }
         }
 
@@ -300,11 +303,7 @@ namespace UnityEngine
             {
                 if (component is MonoBehaviour behaviour)
                 {
-                    if (behaviour.enabledState)
-                    {
-                        behaviour.enabledState = false;
-                        Send(behaviour, "OnDisable");
-                    }
+                    DisableBehaviour(behaviour);
                     if (behaviour.awoken)
                         Send(behaviour, "OnDestroy");
                 }
